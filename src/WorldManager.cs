@@ -121,14 +121,14 @@ public class WorldManager : MonoBehaviour
 
     private void UpdateCardsNb()
     {
-        int blueObtaind = _blueCardObtained.Count(x => x == '1');
-        int yellowObtaind = _yellowCardObtained.Count(x => x == '1');
+        int blueObtained = _blueCardObtained.Count(x => x == '1');
+        int yellowObtained = _yellowCardObtained.Count(x => x == '1');
 
-        yellowCardText.text = yellowObtaind + "/" + yellowCardsSprite.Length;
-        blueCardText.text = blueObtaind + "/" + blueCardsSprite.Length;
+        yellowCardText.text = yellowObtained + "/" + yellowCardsSprite.Length;
+        blueCardText.text = blueObtained + "/" + blueCardsSprite.Length;
 
         // The message appears only when both colours are complete.
-        if(blueObtaind == blueCardsSprite.Length && yellowObtaind == yellowCardsSprite.Length)
+        if(blueObtained == blueCardsSprite.Length && yellowObtained == yellowCardsSprite.Length)
         {
             finalText.text = "Congratulation!!!! You have all the cards!!!";
         } else
@@ -137,26 +137,26 @@ public class WorldManager : MonoBehaviour
         }
     }
 
-    public Sprite GetSpriteForCard(bool yelllow, int num)
+    public Sprite GetSpriteForCard(bool yellow, int num)
     {
-        return (yelllow ? yellowCardsSprite : blueCardsSprite)[num];
+        return (yellow ? yellowCardsSprite : blueCardsSprite)[num];
     }
 
-    public string GetNameWithYearForCard(bool yelllow, int num)
+    public string GetNameWithYearForCard(bool yellow, int num)
     {
         // Cards up to and including the configured last index get the first year, and later ones
         // get the second. With an index of 4, card 4 gets the first year and card 5 the second.
-        return (yelllow ? yellowCardsName : blueCardsName)[num] + " (" + (yelllow ? (num <= idxLast2017YellowCard ? 2017 : 2018) : (num <= idxLast2017BlueCard ? 2017 : 2018)) + ")";
+        return (yellow ? yellowCardsName : blueCardsName)[num] + " (" + (yellow ? (num <= idxLast2017YellowCard ? 2017 : 2018) : (num <= idxLast2017BlueCard ? 2017 : 2018)) + ")";
     }
 
-    public string GetNameForCard(bool yelllow, int num)
+    public string GetNameForCard(bool yellow, int num)
     {
-        return (yelllow ? yellowCardsName : blueCardsName)[num];
+        return (yellow ? yellowCardsName : blueCardsName)[num];
     }
 
-    public string GetYearForCard(bool yelllow, int num)
+    public string GetYearForCard(bool yellow, int num)
     {
-        return (yelllow ? (num <= idxLast2017YellowCard ? 2017 : 2018) : (num <= idxLast2017BlueCard ? 2017 : 2018)) + "";
+        return (yellow ? (num <= idxLast2017YellowCard ? 2017 : 2018) : (num <= idxLast2017BlueCard ? 2017 : 2018)) + "";
     }
 
     public void UpdateNewCardText(string value)
