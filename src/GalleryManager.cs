@@ -52,8 +52,8 @@ public class GalleryManager : MonoBehaviour
     private void ShowPage()
     {
         pageNb.text = (_crtPage + 1) + "/" + _totalPage;
-        var nbYellow = WorldManager.instance.GetNbCards(false);
-        var nbBlue = WorldManager.instance.GetNbCards(true);
+        var nbBlue = WorldManager.instance.GetNbCards(false);
+        var nbYellow = WorldManager.instance.GetNbCards(true);
         // Pages 0 and 1 show blue cards; pages 2 to 4 show yellow ones, offset by two pages.
         if (_crtPage <= 1)
         {
@@ -62,7 +62,7 @@ public class GalleryManager : MonoBehaviour
                 imageGalleries[i].yellow = false;
                 // A slot past the colour's card count gets -1 and hides itself. With 6 slots, page
                 // 1 slot 2 is card 8.
-                imageGalleries[i].num = _crtPage * imageGalleries.Length + i < nbYellow
+                imageGalleries[i].num = _crtPage * imageGalleries.Length + i < nbBlue
                     ? _crtPage * imageGalleries.Length + i
                     : -1;
                 imageGalleries[i].DrawNew();
@@ -73,7 +73,7 @@ public class GalleryManager : MonoBehaviour
             for (int i = 0; i < imageGalleries.Length; i++)
             {
                 imageGalleries[i].yellow = true;
-                imageGalleries[i].num = ((_crtPage - 2) * imageGalleries.Length + i) < nbBlue
+                imageGalleries[i].num = ((_crtPage - 2) * imageGalleries.Length + i) < nbYellow
                     ? (_crtPage - 2) * imageGalleries.Length + i
                     : -1;
                 imageGalleries[i].DrawNew();
