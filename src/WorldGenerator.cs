@@ -21,7 +21,7 @@ public class WorldGenerator : MonoBehaviour
             var newY = Random.Range(-4, 2);
             Instantiate(platformPrefab, new Vector3(newX, newY, 0), Quaternion.identity);
             // One platform in three gets a box. Otherwise 3 in 10 get a bonus and 1 in 10 an
-            // elevator, since yRoll runs from 0 to 9.
+            // elevator, since bonusRoll runs from 0 to 9.
             var spawnRoll = Random.Range(0, 3);
             if (spawnRoll == 0)
             {
@@ -29,10 +29,10 @@ public class WorldGenerator : MonoBehaviour
             }
             else
             {
-                int yRoll = Random.Range(0, 10);
-                if(yRoll <3)
+                int bonusRoll = Random.Range(0, 10);
+                if(bonusRoll <3)
                     Instantiate(bonusPrefabs[Random.Range(0, bonusPrefabs.Length)], new Vector3(Random.Range(newX-2f, newX+2f), Random.Range(newY+1.1f, newY+1.3f), 0), Quaternion.identity);
-                if(yRoll == 9)
+                if(bonusRoll == 9)
                     Instantiate(elevatorBonusPrefab, new Vector3(Random.Range(newX-2f, newX+2f), newY-0.1f, 0), Quaternion.identity);
             }
             _lastGeneratedX = newX;
